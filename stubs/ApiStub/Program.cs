@@ -72,8 +72,8 @@ static string Key() => Convert.ToBase64String(RandomNumberGenerator.GetBytes(32)
 static IResult Data(object data) => Results.Json(new { data });
 static IResult Error(int status, string error) => Results.Json(new { error }, statusCode: status);
 
-sealed record Login(string? Email, string? Password, string? DeviceName);
-sealed record NewDevice(string? Name, string? Platform, string? OsVersion);
+sealed record Login(string? Email, string? Password);
+sealed record NewDevice(string? Name);
 sealed record Configure(int DeviceId, string? Hostname);
 sealed record Device(int Id, string Name);
 sealed record Server(string Hostname, string Country, int Load);
