@@ -36,12 +36,12 @@ public sealed class LocationCategoryToBoolConverter : IValueConverter
 /// <summary>Medium/High → cyan/red brush, otherwise green; bars at or beyond the load level → muted.</summary>
 public sealed class LoadBarBrushConverter : IValueConverter
 {
-    private static readonly Brush Green = F(255, 46, 175, 110), Cyan = F(255, 65, 198, 232), Red = F(255, 210, 69, 69), Muted = F(255, 212, 219, 232);
+    private static readonly Brush Green = FrozenBrush(255, 46, 175, 110), Cyan = FrozenBrush(255, 65, 198, 232), Red = FrozenBrush(255, 210, 69, 69), Muted = FrozenBrush(255, 212, 219, 232);
     /// <summary>
     /// Frozen brushes are read-only and can be shared across every binding and thread that uses the
     /// converter.
     /// </summary>
-    private static Brush F(byte a, byte r, byte g, byte b) { var br = new SolidColorBrush(Color.FromArgb(a, r, g, b)); br.Freeze(); return br; }
+    private static Brush FrozenBrush(byte a, byte r, byte g, byte b) { var br = new SolidColorBrush(Color.FromArgb(a, r, g, b)); br.Freeze(); return br; }
 
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
@@ -63,8 +63,8 @@ public sealed class LoadBarBrushConverter : IValueConverter
 
 public sealed class StateToDotBrushConverter : IValueConverter
 {
-    private static readonly Brush Gray = F(255, 139, 149, 171), Cyan = F(255, 65, 198, 232), Green = F(255, 46, 175, 110), Red = F(255, 210, 69, 69);
-    private static Brush F(byte a, byte r, byte g, byte b) { var br = new SolidColorBrush(Color.FromArgb(a, r, g, b)); br.Freeze(); return br; }
+    private static readonly Brush Gray = FrozenBrush(255, 139, 149, 171), Cyan = FrozenBrush(255, 65, 198, 232), Green = FrozenBrush(255, 46, 175, 110), Red = FrozenBrush(255, 210, 69, 69);
+    private static Brush FrozenBrush(byte a, byte r, byte g, byte b) { var br = new SolidColorBrush(Color.FromArgb(a, r, g, b)); br.Freeze(); return br; }
 
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         => value is TunnelState s ? s switch { TunnelState.Connected => Green, TunnelState.Connecting => Cyan, TunnelState.Error => Red, _ => Gray } : Gray;
